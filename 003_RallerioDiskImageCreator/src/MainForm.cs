@@ -77,10 +77,11 @@ namespace Rallerio.DiskImageCreator
                     // consistent value; the wait loop in AbortWorkerThread ends on this.
                     parent.workerThread = null;
                 }
-            }
 
-            // Notify the main thread that the worker thread has finished.
-            parent.Invoke(new NotificationDelegate(parent.NotifyWorkerThreadFinished));
+                // Notify the main thread that the worker thread has finished. This runs in the
+                // finally block because an aborted thread leaves the catch by rethrowing.
+                parent.Invoke(new NotificationDelegate(parent.NotifyWorkerThreadFinished));
+            }
         }
 
         private void NotifyWorkerThreadFinished()
