@@ -14,7 +14,7 @@ namespace Rallerio.Tests
     /// </summary>
     public class CreatorTests
     {
-        private static int RunCreator(out string output, params string[] args)
+        internal static int RunCreator(out string output, params string[] args)
         {
             TextWriter console = Console.Out;
             StringWriter writer = new StringWriter();

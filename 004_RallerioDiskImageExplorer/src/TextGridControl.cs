@@ -74,7 +74,9 @@ namespace Rallerio.DiskImageExplorer
 
         private void UpdateLayout()
         {
-            using (Graphics g = CreateGraphics())
+            // Measuring on the screen, not on this control, keeps the control's window from being
+            // created before it has its size, which leaves Mono's scroll bars out of range.
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
             {
                 int width = (int) Math.Ceiling(g.MeasureString(new string('X', columns), Font).Width);
                 // The extra half row leaves a margin below the last line, so the scroll area is
