@@ -16,18 +16,7 @@ namespace Rallerio.Tests
     {
         internal static int RunCreator(out string output, params string[] args)
         {
-            TextWriter console = Console.Out;
-            StringWriter writer = new StringWriter();
-            Console.SetOut(writer);
-            try
-            {
-                return (int)typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(console);
-                output = writer.ToString();
-            }
+            return TestFolder.RunProgram(typeof(MainForm).Assembly, out output, args);
         }
 
         [Fact]

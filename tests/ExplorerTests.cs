@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Rallerio.DiskImageExplorer;
@@ -63,14 +62,7 @@ namespace Rallerio.Tests
                 string text = folder.AddFile("source/A Long File Name.txt", 100);
                 string data = folder.AddFile("source/dir/data.bin", 5000);
                 string image = Path.Combine(folder.Path, "gen.iso");
-                ProcessStartInfo start = new ProcessStartInfo("genisoimage",
-                    "-quiet -J -V GENLABEL -o \"" + image + "\" \"" + Path.Combine(folder.Path, "source") + "\"");
-                start.UseShellExecute = false;
-                using (Process genisoimage = Process.Start(start))
-                {
-                    genisoimage.WaitForExit();
-                    Assert.Equal(0, genisoimage.ExitCode);
-                }
+                folder.RunGenisoimage("-J -V GENLABEL", image);
 
                 VolumeDescriptors descriptors = new VolumeDescriptors();
                 using (DiskImageReader reader = new DiskImageReader(image))

@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using Rallerio.DiskImageLibrary;
+using Xunit;
 
 namespace Rallerio.Tests
 {
@@ -41,6 +44,40 @@ namespace Rallerio.Tests
                 stream.Position = (long)record.ExtentLocation * 2048;
                 stream.Read(data, 0, data.Length);
                 return data;
+            }
+        }
+
+        /// <summary>
+        /// Runs a program's Main as a user runs it, giving back what it printed.
+        /// </summary>
+        public static int RunProgram(Assembly program, out string output, params string[] args)
+        {
+            TextWriter console = Console.Out;
+            StringWriter writer = new StringWriter();
+            Console.SetOut(writer);
+            try
+            {
+                return (int)program.EntryPoint.Invoke(null, new object[] { args });
+            }
+            finally
+            {
+                Console.SetOut(console);
+                output = writer.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Writes an image of the folder's "source" with Debian's genisoimage.
+        /// </summary>
+        public void RunGenisoimage(string options, string imagePath)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("genisoimage",
+                "-quiet " + options + " -o \"" + imagePath + "\" \"" + System.IO.Path.Combine(Path, "source") + "\"");
+            start.UseShellExecute = false;
+            using (Process genisoimage = Process.Start(start))
+            {
+                genisoimage.WaitForExit();
+                Assert.Equal(0, genisoimage.ExitCode);
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 
 using NAnt.Core;
-using NAnt.Core.Util;
 using NAnt.Core.Types;
 using NAnt.Core.Attributes;
 
