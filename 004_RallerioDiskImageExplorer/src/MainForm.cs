@@ -34,21 +34,28 @@ namespace Rallerio.DiskImageExplorer
 		}
 
 		/// <summary>
-		/// A file that cannot be read as a disk image is reported, and the window stays usable.
+		/// A file that cannot be read as a disk image is reported, and the image already open stays
+		/// shown: the new one loads into a new BlockMap, which replaces the old only once both
+		/// models have loaded.
 		/// </summary>
 		public void OpenImage(string path)
 		{
+			BlockMap newBlockMap = new BlockMap();
 			try
 			{
 				using (DiskImageReader reader = new DiskImageReader(path))
 				{
-					blockMap.Load(reader);
+					newBlockMap.Load(reader);
 					volumeDescriptors.Load(reader);
 				}
+				blockMap.Dispose();
+				blockMap = newBlockMap;
+				blockMapControl1.Init(blockMap);
 				Text = "Rallerio Disk Image Explorer - " + path;
 			}
 			catch (Exception e)
 			{
+				newBlockMap.Dispose();
 				if (!(e is InvalidDiskImageException || e is IOException || e is UnauthorizedAccessException))
 					throw;
 				MessageBox.Show(this, "The file could not be opened as a disk image." + Environment.NewLine + e.Message,
