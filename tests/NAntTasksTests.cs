@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using NAnt.Core;
+using NAnt.Core.Types;
 using Rallerio.DiskImageLibrary;
 using Rallerio.NAntTasks;
 using Xunit;
@@ -42,6 +43,36 @@ namespace Rallerio.Tests
                     Assert.Equal(new[] { ".", "..", "a", "top.txt" }, root.Select(r => r.Identifier));
                     var a = reader.GetJolietDirectoryContents(root[2]);
                     Assert.Equal(new[] { ".", "..", "b", "other.dat" }, a.Select(r => r.Identifier));
+                    var b = reader.GetJolietDirectoryContents(a[2]);
+                    Assert.Equal(File.ReadAllBytes(deep), TestFolder.ReadExtent(image, b[2]));
+                }
+            }
+        }
+
+        [Fact]
+        public void TaskAddsTheFoldersOfFilesThatAPatternIncludes()
+        {
+            using (TestFolder folder = new TestFolder())
+            {
+                folder.AddFile("source/top.txt", 1);
+                string deep = folder.AddFile("source/a/b/deep.txt", 2);
+                folder.AddFile("source/a/skip.bin", 3);
+                string image = Path.Combine(folder.Path, "out.iso");
+
+                DiskImageTask task = new DiskImageTask();
+                task.Project = new Project(folder.Path);
+                task.DiskImageFileName = new FileInfo(image);
+                task.FileSet = new FileSet();
+                task.FileSet.BaseDirectory = new DirectoryInfo(Path.Combine(folder.Path, "source"));
+                task.FileSet.Includes.Add("**/*.txt");
+                task.Execute();
+
+                using (DiskImageReader reader = new DiskImageReader(image))
+                {
+                    var root = reader.GetJolietDirectoryContents(reader.JolietVolume.JolietRootDirectoryRecord);
+                    Assert.Equal(new[] { ".", "..", "a", "top.txt" }, root.Select(r => r.Identifier));
+                    var a = reader.GetJolietDirectoryContents(root[2]);
+                    Assert.Equal(new[] { ".", "..", "b" }, a.Select(r => r.Identifier));
                     var b = reader.GetJolietDirectoryContents(a[2]);
                     Assert.Equal(File.ReadAllBytes(deep), TestFolder.ReadExtent(image, b[2]));
                 }

@@ -100,8 +100,8 @@ namespace Rallerio.NAntTasks
             directoryCount = 1;
             string baseName = fileSet.BaseDirectory.FullName;
 
-            // Directories are all added before any file, because AddFile only walks existing
-            // directories and does not create them.
+            // Directories are all added before any file, so that each is dated after its own
+            // folder; AddFile creates only the folders that the file set does not list.
             foreach (string fileName in fileSet.DirectoryNames) {
                 // Stripping the base directory gives the path inside the image, for example
                 // "C:\src\data\a.bin" with base "C:\src" splits into "data", "a.bin". Separators
@@ -161,8 +161,13 @@ namespace Rallerio.NAntTasks
             DiskImageDirectory ancestorDirectory = diskImage.Root;
 
             // Every part but the last names a directory; the last part is the file itself. A file
-            // at the base root has one part and goes straight into Root.
+            // at the base root has one part and goes straight into Root. A directory that the file
+            // set leaves out, as an include of "**/*.txt" does, is created here, stamped with the
+            // creation time of the file's own folder.
             for (int i = 0; i + 1 < splitPath.Length; ++i) {
+                if (!ancestorDirectory.HasChild(splitPath[i])) {
+                    ancestorDirectory.Add(new DiskImageDirectory(splitPath[i], new FileInfo(path).Directory.CreationTime));
+                }
                 ancestorDirectory = ancestorDirectory.GetChild(splitPath[i]) as DiskImageDirectory;
             }
 

@@ -27,6 +27,7 @@ namespace Rallerio.NAntTasksExample
             try {
                 FileSet fileSet = new FileSet();
                 fileSet.BaseDirectory = new DirectoryInfo(project.GetFullPath(args[0]));
+                fileSet.Includes.Add("**/*");
 
                 DiskImageTask task = new DiskImageTask();
                 task.Project = project;
