@@ -74,7 +74,11 @@ namespace Rallerio.DiskImageCreator
 
         protected override void OnHandleDestroyed(EventArgs e)
         {
-            timer.Stop();
+            // Dispose releases the timer before the base class destroys the handle.
+            if (timer != null)
+            {
+                timer.Stop();
+            }
             base.OnHandleDestroyed(e);
         }
 
