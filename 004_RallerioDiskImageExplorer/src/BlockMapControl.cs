@@ -92,7 +92,7 @@ namespace Rallerio.DiskImageExplorer
 						sb.Append(string.Format(CultureInfo.InvariantCulture, " {0:X02}", block[r * BytesPerRow + c]));
 					}
 					else
-						sb.Append("  ");
+						sb.Append("   ");
 				}
 				sb.Append("  ");
 				for (int c = 0; c < BytesPerRow; c++)

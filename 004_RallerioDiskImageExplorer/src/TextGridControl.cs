@@ -120,6 +120,7 @@ namespace Rallerio.DiskImageExplorer
                     new Point(0, (int) (lineHeight * r)),
                     stringFormat);
             }
+            stringFormat.Dispose();
         }
     }
 }
