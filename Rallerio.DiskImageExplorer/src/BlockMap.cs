@@ -76,9 +76,9 @@ namespace Rallerio.DiskImageExplorer
 			int nRead = stream.Read(buffer, 0, blockSize);
 			if (nRead == blockSize)
 				return buffer;
-			byte[] buffer2 = new byte[nRead];
-			Array.Copy(buffer, buffer2, nRead);
-			return buffer2;
+			byte[] shortBuffer = new byte[nRead];
+			Array.Copy(buffer, shortBuffer, nRead);
+			return shortBuffer;
 		}
 
 		private void LoadBlocks(DiskImageReader reader)
@@ -90,7 +90,7 @@ namespace Rallerio.DiskImageExplorer
 			MarkBlocks(systemAreaBlocks, 0, BlockType.SystemArea, "System area");
 			// Each volume descriptor is counted as 2048 bytes, placed directly after the system
 			// area.
-			int volumeDescriptorBlocks = reader.Blocks(reader.VolumeDescriptors.Count * 2048);
+			int volumeDescriptorBlocks = reader.Blocks(reader.VolumeDescriptors.Count * Iso9660PrimaryVolumeDescriptor.LogicalSectorSize);
 			MarkBlocks(volumeDescriptorBlocks, systemAreaBlocks, BlockType.VolumeDescriptor, "Volume descriptor");
 			MarkPathTableBlocks(reader.PrimaryVolume, reader);
 			if (reader.IsJolietImage)
@@ -131,8 +131,8 @@ namespace Rallerio.DiskImageExplorer
 
 		private void MarkExtentBlocks(Iso9660DirectoryRecord dir, DiskImageReader reader)
 		{
-			int blocks = reader.Blocks(dir.DataLength);
-			MarkBlocks(blocks, (int)dir.ExtentLocation, BlockType.DirectoryExtent, "Directory: " + dir.Identifier);
+			int directoryBlocks = reader.Blocks(dir.DataLength);
+			MarkBlocks(directoryBlocks, (int)dir.ExtentLocation, BlockType.DirectoryExtent, "Directory: " + dir.Identifier);
 			foreach (Iso9660DirectoryRecord subdir in reader.GetDirectoryContents(dir))
 			{
 				if (subdir.IsDirectory)
@@ -145,8 +145,8 @@ namespace Rallerio.DiskImageExplorer
 				else
 				{
 					// A zero-length file still marks one block, so its entry appears on the map.
-					int nfiles = Math.Max(1, reader.Blocks(subdir.DataLength));
-					MarkBlocks(nfiles, (int)subdir.ExtentLocation, BlockType.FileExtent, "File: " + subdir.Identifier);
+					int fileBlocks = Math.Max(1, reader.Blocks(subdir.DataLength));
+					MarkBlocks(fileBlocks, (int)subdir.ExtentLocation, BlockType.FileExtent, "File: " + subdir.Identifier);
 				}
 			}
 		}
@@ -156,8 +156,8 @@ namespace Rallerio.DiskImageExplorer
 		/// </summary>
 		private void MarkJolietExtentBlocks(JolietDirectoryRecord dir, DiskImageReader reader)
 		{
-			int blocks = reader.Blocks(dir.DataLength);
-			MarkBlocks(blocks, (int)dir.ExtentLocation, BlockType.DirectoryExtent, "Directory (Joliet): " + dir.Identifier);
+			int directoryBlocks = reader.Blocks(dir.DataLength);
+			MarkBlocks(directoryBlocks, (int)dir.ExtentLocation, BlockType.DirectoryExtent, "Directory (Joliet): " + dir.Identifier);
 			foreach (JolietDirectoryRecord subdir in reader.GetJolietDirectoryContents(dir))
 			{
 				if (subdir.IsDirectory)
@@ -167,8 +167,8 @@ namespace Rallerio.DiskImageExplorer
 				}
 				else
 				{
-					int nfiles = reader.Blocks(subdir.DataLength);
-					MarkBlocks(nfiles, (int)subdir.ExtentLocation, BlockType.FileExtent, "File (Joliet): " + subdir.Identifier);
+					int fileBlocks = reader.Blocks(subdir.DataLength);
+					MarkBlocks(fileBlocks, (int)subdir.ExtentLocation, BlockType.FileExtent, "File (Joliet): " + subdir.Identifier);
 				}
 			}
 		}

@@ -119,26 +119,26 @@ namespace Rallerio.DiskImageExplorer
 		/// Only the first block of a sequence gets the full color. Later blocks are
 		/// half-transparent, so each extent's start stands out.
 		/// </summary>
-		private Color GetDotColor(BlockInfo type)
+		private Color GetDotColor(BlockInfo block)
 		{
-			switch (type.Type)
+			switch (block.Type)
 			{
 				case BlockType.SystemArea:
 					return panelSystemAreaColor.BackColor;
 				case BlockType.VolumeDescriptor:
 					return panelVolumeDescriptorColor.BackColor;
 				case BlockType.PathTable:
-					if (type.FirstBlockInSequence)
+					if (block.FirstBlockInSequence)
 						return panelPathTableColor.BackColor;
 					else
 						return Lighten(panelPathTableColor.BackColor);
 				case BlockType.DirectoryExtent:
-					if (type.FirstBlockInSequence)
+					if (block.FirstBlockInSequence)
 						return panelDirectoryColor.BackColor;
 					else
 						return Lighten(panelDirectoryColor.BackColor);
 				case BlockType.FileExtent:
-					if (type.FirstBlockInSequence)
+					if (block.FirstBlockInSequence)
 						return panelFileColor.BackColor;
 					else
 						return Lighten(panelFileColor.BackColor);
@@ -163,7 +163,7 @@ namespace Rallerio.DiskImageExplorer
 			UpdateTextGrid();
 		}
 
-		private void dotGridControl1_HighlightedIndexChanged(object sender, EventArgs e)
+		private void dotGridControl1_TrackedIndexChanged(object sender, EventArgs e)
 		{
 			if (dotGridControl1.TrackedIndex >= 0)
 			{
@@ -409,7 +409,7 @@ namespace Rallerio.DiskImageExplorer
 			this.dotGridControl1.Size = new System.Drawing.Size(550, 199);
 			this.dotGridControl1.TabIndex = 0;
 			this.dotGridControl1.Text = "dotGridControl1";
-			this.dotGridControl1.TrackingChanged += new System.EventHandler(this.dotGridControl1_HighlightedIndexChanged);
+			this.dotGridControl1.TrackingChanged += new System.EventHandler(this.dotGridControl1_TrackedIndexChanged);
 			this.dotGridControl1.SelectionChanged += new System.EventHandler(this.dotGridControl1_SelectedIndexChanged);
 			// 
 			// textGridControl1

@@ -76,13 +76,13 @@ namespace Rallerio.DiskImageExplorer
 			int numRows, numColumns;
 			GetDimensions(out numColumns, out numRows);
 			e.Graphics.FillRectangle(Brushes.White, ClientRectangle);
-			Point scrol = AutoScrollPosition;
+			Point scrollPosition = AutoScrollPosition;
 			int count = 0;
 			for (int r = 0; r < numRows; r++)
 			{
 				// Rows wholly above the view are skipped, but count still advances so that indices
 				// stay aligned with dots.
-				if (dotMargin + (dotMargin + dotSize) * (r + 1) + scrol.Y < 0)
+				if (dotMargin + (dotMargin + dotSize) * (r + 1) + scrollPosition.Y < 0)
 				{
 					count += numColumns;
 					continue;
@@ -93,14 +93,14 @@ namespace Rallerio.DiskImageExplorer
 						break;
 					// The outline lies one pixel outside the dot on each side.
 					if (count == selectedIndex)
-						e.Graphics.DrawRectangle(Pens.Blue, dotMargin + (dotMargin + dotSize) * c - 1 + scrol.X, dotMargin + (dotMargin + dotSize) * r - 1 + scrol.Y, dotSize + 1, dotSize + 1);
+						e.Graphics.DrawRectangle(Pens.Blue, dotMargin + (dotMargin + dotSize) * c - 1 + scrollPosition.X, dotMargin + (dotMargin + dotSize) * r - 1 + scrollPosition.Y, dotSize + 1, dotSize + 1);
 					using (var brush = new SolidBrush(dots[count++]))
 					{
-						e.Graphics.FillRectangle(brush, dotMargin + (dotMargin + dotSize) * c + scrol.X, dotMargin + (dotMargin + dotSize) * r + scrol.Y, dotSize, dotSize);
+						e.Graphics.FillRectangle(brush, dotMargin + (dotMargin + dotSize) * c + scrollPosition.X, dotMargin + (dotMargin + dotSize) * r + scrollPosition.Y, dotSize, dotSize);
 					}
 				}
 				// Stops after the first row that starts below the bottom edge.
-				if (dotMargin + (dotMargin + dotSize) * r + scrol.Y > this.Height)
+				if (dotMargin + (dotMargin + dotSize) * r + scrollPosition.Y > this.Height)
 					break;
 			}
 		}
@@ -120,7 +120,7 @@ namespace Rallerio.DiskImageExplorer
 			if (SelectionChanged != null) SelectionChanged(this, EventArgs.Empty);
 		}
 
-		private void OnHighlightedIndexChanged()
+		private void OnTrackedIndexChanged()
 		{
 			if (TrackingChanged != null) TrackingChanged(this, EventArgs.Empty);
 		}
@@ -150,10 +150,10 @@ namespace Rallerio.DiskImageExplorer
 
 			int numRows, numColumns;
 			GetDimensions(out numColumns, out numRows);
-			Point scrol = AutoScrollPosition;
+			Point scrollPosition = AutoScrollPosition;
 			// Margin pixels map to the adjacent dot rather than to -1.
-			int row = (position.Y - scrol.Y) / (dotMargin + dotSize);
-			int column = (position.X - scrol.X) / (dotMargin + dotSize);
+			int row = (position.Y - scrollPosition.Y) / (dotMargin + dotSize);
+			int column = (position.X - scrollPosition.X) / (dotMargin + dotSize);
 			if (0 <= row && row < numRows && 0 <= column && column < numColumns && row * numColumns + column < dots.Length)
 				return row * numColumns + column;
 			return -1;
@@ -164,7 +164,7 @@ namespace Rallerio.DiskImageExplorer
 			if (value != trackedIndex)
 			{
 				trackedIndex = value;
-				OnHighlightedIndexChanged();
+				OnTrackedIndexChanged();
 			}
 		}
 
