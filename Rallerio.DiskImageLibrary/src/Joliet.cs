@@ -163,12 +163,12 @@ namespace Rallerio.DiskImageLibrary
 
 		private static Decoder CreateDecoder()
 		{
-			Decoder ddec =
+			Decoder decoder =
 				(new UnicodeEncoding(/* bigEndian */ true, false)).GetDecoder();
 			// Undecodable input is dropped rather than replaced with a visible character.
-			ddec.Fallback =
+			decoder.Fallback =
 				new DecoderReplacementFallback(String.Empty);
-			return ddec;
+			return decoder;
 		}
 
 		private static Encoder CreateEncoder()
