@@ -78,11 +78,10 @@ namespace Rallerio.NAntTasks
                 // The reader is disposed before the label is returned, so the image file is not
                 // left open by the build script.
                 using (DiskImageReader reader = new DiskImageReader(path)) {
-                    // A Joliet image has its label read from the Joliet descriptor, cast to the
-                    // primary descriptor type to reach VolumeIdentifier; otherwise the primary
-                    // volume label is used.
+                    // A Joliet image has its label read from the Joliet descriptor; otherwise the
+                    // primary volume label is used.
                     return (reader.IsJolietImage)
-                        ? ((Iso9660PrimaryVolumeDescriptor)reader.JolietVolume).VolumeIdentifier
+                        ? reader.JolietVolume.VolumeIdentifier
                         : reader.PrimaryVolume.VolumeIdentifier;
                 }
             } catch (Exception e) {
