@@ -77,7 +77,7 @@ namespace Rallerio.DiskImageCreator
             {
                 if (directory[i] is DiskImageFile)
                 {
-                    ((DiskImageFile)directory[i]).ModifiedDateTime = dateTime;
+                    directory[i].ModifiedDateTime = dateTime;
                 }
                 else
                 {

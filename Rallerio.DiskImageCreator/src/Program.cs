@@ -50,7 +50,7 @@ namespace Rallerio.DiskImageCreator
                     }
                     else if (args[i].Equals("-d") && i + 1 < args.Length)
                     {
-                        DateTime dateTime = new DateTime();
+                        DateTime dateTime;
                         // Parsed with the same culture and styles as the window, so the format
                         // shown under Help, Command line options is accepted.
                         if (DateTime.TryParse(args[i + 1], CultureInfo.CurrentCulture.DateTimeFormat,
